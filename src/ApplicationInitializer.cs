@@ -71,7 +71,7 @@ public class ApplicationInitializer : MonoBehaviour
         await GameConfig.instance.Load();
 
         //Statisticクラスのセーブデータロードの結果が失敗だったら
-        if (statsStatus == Mine.Save.LoadStatus.Failed)
+        if (statsStatus == Mine.Save.LoadStatus.FileReadFailed)
         {
             //以下の関数でエラーシーンに飛ばして、エラー処理を行う
             LoadFirstScene(errorScene);

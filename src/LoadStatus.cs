@@ -1,0 +1,9 @@
+namespace Mine.Save
+{
+    public enum LoadStatus
+    {
+        Success,
+        FileNotExists,
+        FileReadFailed
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.LowLevel;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Builds the test rigs: a fresh engine, game singletons and a temporary streaming-assets folder.
+/// </summary>
+public static class Rig
+{
+    public static string Start()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), folder);
+        FreshSingletons();
+        Host.Start(folder);
+        // Drops whatever a previous test left waiting in UniTask's runners.
+        PlayerLoopSystem loop = PlayerLoop.GetDefaultPlayerLoop();
+        PlayerLoopHelper.Initialize(ref loop);
+        Time.timeScale = 1f;
+        return folder;
+    }
+
+    private static void CopyFolder(string from, string to)
+    {
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(to, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+    }
+
+    /// <summary>The next use of each game singleton makes a new one, as a restarted game would.</summary>
+    public static void FreshSingletons()
+    {
+        foreach (Type type in new[] { typeof(AddressableSceneManager), typeof(GameConfig), typeof(StatisticsCounter), typeof(SoundManager) })
+            type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+    }
+
+    public static T Wait<T>(UniTask<T> task)
+    {
+        Assert.True(Host.RunUntil(() => task.Status != UniTaskStatus.Pending), "task did not finish");
+        return task.GetAwaiter().GetResult();
+    }
+
+    public static void Wait(UniTask task)
+    {
+        Assert.True(Host.RunUntil(() => task.Status != UniTaskStatus.Pending), "task did not finish");
+        task.GetAwaiter().GetResult();
+    }
+
+    /// <summary>A game object with a component whose serialized fields are set by name.</summary>
+    public static T Add<T>(GameObject go, params object[] fields) where T : Component
+    {
+        T component = go.GetComponent<T>() ?? go.AddComponent<T>();
+        for (int i = 0; i < fields.Length; i += 2)
+            Host.Set(component, (string)fields[i], fields[i + 1]);
+        return component;
+    }
+
+    public static GameObject Go(string name, Transform parent = null, bool ui = false)
+    {
+        var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        if (parent != null)
+            go.transform.SetParent(parent, false);
+        return go;
+    }
+}
