@@ -3,7 +3,10 @@ using System.IO;
 using System.Reflection;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.LowLevel;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -43,6 +46,29 @@ public static class Rig
         foreach (Type type in new[] { typeof(AddressableSceneManager), typeof(GameConfig), typeof(StatisticsCounter), typeof(SoundManager) })
             type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
+
+    /// <summary>The fade prefab and a scene of one named object for each address.</summary>
+    public static void Catalog(params string[] scenes)
+    {
+        Host.Catalog("SimpleFade", Host.Prefab(() =>
+        {
+            var fade = new GameObject("SimpleFade", typeof(RectTransform));
+            Add<FadeController>(fade, "_image", fade.AddComponent<Image>());
+            return fade;
+        }));
+        foreach (string scene in scenes)
+            Host.Catalog(scene, (Action)(() => new GameObject(scene)));
+    }
+
+    /// <summary>Scene 0 with the ApplicationInitializer, as the game starts.</summary>
+    public static void Boot()
+    {
+        Catalog("Error", "Title", "Language");
+        Host.FirstScene(() => Add<ApplicationInitializer>(new GameObject("Init"),
+            "errorScene", new AssetReference("Error"), "firstScene", new AssetReference("Title"), "languageScene", new AssetReference("Language")));
+    }
+
+    public static string ActiveScene => SceneManager.GetActiveScene().name;
 
     public static T Wait<T>(UniTask<T> task)
     {
