@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Mine.Localization;
 using System.Reflection;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
@@ -69,6 +71,30 @@ public static class Rig
     }
 
     public static string ActiveScene => SceneManager.GetActiveScene().name;
+
+    /// <summary>Blank fonts in the catalog, one per language, and the asset that loads them.</summary>
+    public static LocaleFontAsset Fonts()
+    {
+        var asset = ScriptableObject.CreateInstance<LocaleFontAsset>();
+        Host.Set(asset, "LocaleFonts", Enum.GetValues<Language>().Select(language =>
+        {
+            Host.Catalog("Font" + language, Host.Blank<Font>("Font" + language));
+            return new LocaleFontAsset.LocaleFont { locale = language, font = new AssetReference("Font" + language) };
+        }).ToArray());
+        return asset;
+    }
+
+    /// <summary>A DescriptionText following the language setting; call inside Host.Build.</summary>
+    public static DescriptionText Description(string localizePath = "Description", Transform parent = null)
+    {
+        GameObject go = Go("Description", parent, true);
+        DescriptionText description = Add<DescriptionText>(go, "text", go.AddComponent<Text>(), "localizePath", localizePath, "localeFont", Fonts());
+        Add<SyncConfig>(go, "dataNames", new[] { EDataName.Language });
+        return description;
+    }
+
+    public static string Shown(Component component) =>
+        component.GetComponent<Text>()?.text ?? component.GetComponent<TMPro.TMP_Text>().text;
 
     public static T Wait<T>(UniTask<T> task)
     {
