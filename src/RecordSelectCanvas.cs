@@ -10,7 +10,7 @@ public class RecordSelectCanvas : BaseCanvas
     private ResultRecordCanvas resultInstance;
     [SerializeField] private ScoreThresholdAsset[] scoreThresholds;
 
-    private void ShowResult(int levelNum)
+    public void ShowResult(int levelNum)
     {
         if (resultInstance == null)
         {

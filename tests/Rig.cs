@@ -6,6 +6,7 @@ using System.Reflection;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.Events;
 using UnityEngine.LowLevel;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -93,6 +94,33 @@ public static class Rig
         return description;
     }
 
+    /// <summary>A menu of items placed 10 apart, each calling Probe.Hit with its index on Fire; call inside Host.Build.</summary>
+    public static TMenu Menu<TMenu>(Transform parent, int items, params object[] fields) where TMenu : Menu
+    {
+        GameObject go = Go("Menu", parent, true);
+        Probe probe = go.AddComponent<Probe>();
+        for (int i = 0; i < items; i++)
+        {
+            GameObject item = Go("Item" + i, go.transform, true);
+            item.transform.localPosition = new Vector3(0, -10 * i, 0);
+            var submit = new UnityEvent();
+            Host.AddPersistentCall(submit, probe, "Hit", i);
+            Add<MenuItemScript>(item, "descriptionKey", "", "submitEvent", submit);
+        }
+        return Add<TMenu>(go, new object[] { "selector", Add<Selector>(Go("Selector", parent, true)), "description", Description("", parent), "axisName", "Vertical" }.Concat(fields).ToArray());
+    }
+
+    /// <summary>A canvas with a fading group and a menu; call inside Host.Build or Host.Prefab.</summary>
+    public static T Canvas<T>(string name, params object[] fields) where T : BaseCanvas
+    {
+        GameObject root = Go(name, null, true);
+        CanvasGroup group = root.AddComponent<CanvasGroup>();
+        Menu menu = Menu<Menu>(root.transform, 2);
+        return Add<T>(root, new object[] { "canvasGroup", group, "fadeTime", 0.1f, "menu", menu }.Concat(fields).ToArray());
+    }
+
+    public static TMPro.TextMeshProUGUI Tmp(Transform parent, string name = "Text") => Go(name, parent, true).AddComponent<TMPro.TextMeshProUGUI>();
+
     public static string Shown(Component component) =>
         component.GetComponent<Text>()?.text ?? component.GetComponent<TMPro.TMP_Text>().text;
 
@@ -124,4 +152,12 @@ public static class Rig
             go.transform.SetParent(parent, false);
         return go;
     }
+}
+
+/// <summary>Records which menu item was submitted.</summary>
+public class Probe : MonoBehaviour
+{
+    public int hit = -1;
+
+    public void Hit(int index) => hit = index;
 }

@@ -205,6 +205,9 @@ namespace UnityEngine
                     if (c.stack.Count == 0)
                     {
                         c.stopped = true;
+                        // A coroutine waiting on this one goes on in the same frame.
+                        if (c.waiting != null && !c.waiting.stopped)
+                            Advance(c.waiting);
                         break;
                     }
                     continue;
@@ -218,7 +221,10 @@ namespace UnityEngine
                         c.ready = () => Time.time >= until;
                         return;
                     case Coroutine other:
-                        c.ready = () => other.stopped;
+                        if (other.stopped)
+                            continue;
+                        other.waiting = c;
+                        c.ready = () => false;
                         return;
                     case AsyncOperation operation:
                         c.ready = () => operation.isDone;

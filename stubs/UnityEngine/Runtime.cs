@@ -159,6 +159,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new();
         internal Func<bool> ready;
+        internal Coroutine waiting;
         internal bool stopped;
     }
 
