@@ -83,13 +83,13 @@ public class MenuTests
         Assert.Equal(2, Selected(menu));
         Move("Vertical", -1f);
         Assert.Equal(0, Selected(menu));
-        Assert.Equal(Vector3.zero, GameObjectNamed("Selector").position);
+        Rig.Near(Vector3.zero, GameObjectNamed("Selector").position);
 
         Move("Vertical", -1f);
         Host.Press("Fire");
         Host.Step(2);
         Assert.Equal(1, menu.GetComponent<Probe>().hit);
-        Assert.Equal(new Vector3(0, -10, 0), GameObjectNamed("Selector").position);
+        Rig.Near(new Vector3(0, -10, 0), GameObjectNamed("Selector").position);
     }
 
     [Fact]

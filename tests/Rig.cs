@@ -121,6 +121,72 @@ public static class Rig
 
     public static TMPro.TextMeshProUGUI Tmp(Transform parent, string name = "Text") => Go(name, parent, true).AddComponent<TMPro.TextMeshProUGUI>();
 
+    /// <summary>A level's shared parts: the event asset, the GameMaster with PlayerStatus, AcidManager and
+    /// MainGameBGM, a noise prefab and a player made from its prefab; the player is built inside Host.Build.</summary>
+    public sealed class Level
+    {
+        public GameEventAsset events = ScriptableObject.CreateInstance<GameEventAsset>();
+        public GameObject master, playerPrefab, noise, particle;
+        public PlayerStatus status;
+        public AcidManager acid;
+        public MainGameBGM bgm;
+        public Player player;
+
+        public Level(bool spawnPlayer = true)
+        {
+            particle = Host.Prefab(() => Go("Particle"));
+            noise = Host.Prefab(() =>
+            {
+                GameObject go = Go("Noise");
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<BoxCollider>().isTrigger = true;
+                Add<Noise>(go, "spreadSpeed", 2f, "alphaCurve", AnimationCurve.Linear(0f, 1f, 1f, 0f));
+                return go;
+            });
+            playerPrefab = Host.Prefab(() =>
+            {
+                GameObject go = Go("Player");
+                go.tag = "Player";
+                go.AddComponent<Animator>();
+                go.AddComponent<Rigidbody>();
+                go.AddComponent<BoxCollider>();
+                Add<AttackParameterHolder>(go, "attackParameterList", new System.Collections.Generic.List<AttackParameterContainer>
+                {
+                    new() { damage = 1, speedHitStop = 0.1f, waitHitStop = 0.1f, blowPower = 2f, blowupPower = 1f },
+                });
+                Add<Player>(go, "_gameEvent", events, "soundPlayer", go.AddComponent<CriAtomSource>(), "spearTrail", go.AddComponent<TrailRenderer>(), "angleSpeed", 360f);
+                return go;
+            });
+            Host.Build(() =>
+            {
+                master = Go("GameMaster");
+                master.tag = "GameMaster";
+                Inventory Count(string name)
+                {
+                    TMPro.TextMeshProUGUI text = Tmp(master.transform, name);
+                    return Add<Inventory>(text.gameObject, "text", text, "activeColor", new Color(1f, 0f, 0f));
+                }
+                status = Add<PlayerStatus>(master, "coinText", Count("Coin"), "keyText", Count("Key"), "potionText", Count("Potion"));
+                acid = Add<AcidManager>(master, "gameEvent", events, "clampAcidDensity", new Vector2(0f, 100f), "deluteAcidDensityPerPotion", 10f,
+                    "coefAlertAcidDensity", 5f, "coefDeluteAlertAcidDensity", 10f);
+                bgm = Add<MainGameBGM>(master, "gameEvent", events, "soundPlayer", master.AddComponent<CriAtomSource>(), "miliTimeFadeInOnAlert", 1000, "miliTimeFadeOutOnGameEnd", 2000);
+                if (spawnPlayer)
+                    player = UnityEngine.Object.Instantiate(playerPrefab).GetComponent<Player>();
+            });
+        }
+
+        public void Start()
+        {
+            events.onGameStart?.Invoke();
+            Host.Step();
+        }
+    }
+
+    public static CriAtomExPlayer Sound(Component component) => component.GetComponent<CriAtomSource>().player;
+
+    public static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"{expected} != {actual}");
+    public static void Near(Quaternion expected, Quaternion actual) => Assert.True(expected == actual, $"{expected} != {actual}");
+
     public static string Shown(Component component) =>
         component.GetComponent<Text>()?.text ?? component.GetComponent<TMPro.TMP_Text>().text;
 

@@ -458,6 +458,7 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
 
+        public AnimationCurve() { keys = Array.Empty<Keyframe>(); }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
