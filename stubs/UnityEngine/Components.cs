@@ -192,7 +192,8 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
             Cast(origin, Vector3.zero, direction, out hitInfo, maxDistance, layerMask);
 
-        /// <summary>A box swept along the direction: the nearest enabled collider on the mask whose bounds it touches.</summary>
+        /// <summary>A box swept along the direction: the nearest enabled collider on the mask whose bounds it reaches;
+        /// colliders it overlaps at the start are not seen.</summary>
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance, int layerMask) =>
             Cast(center, halfExtents, direction, out hitInfo, maxDistance, layerMask);
 

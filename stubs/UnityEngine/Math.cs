@@ -336,10 +336,10 @@ namespace UnityEngine
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
 
-        /// <summary>Distance along a ray to where it enters the box (0 from inside), or null when it misses.</summary>
+        /// <summary>Distance along a ray to where it enters the box, or null when it misses or starts inside.</summary>
         internal float? IntersectRay(Vector3 origin, Vector3 direction)
         {
-            float tMin = 0f, tMax = float.PositiveInfinity;
+            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
                 float o = i == 0 ? origin.x : i == 1 ? origin.y : origin.z;
@@ -358,7 +358,7 @@ namespace UnityEngine
                 if (tMin > tMax)
                     return null;
             }
-            return tMin;
+            return tMin < 0f ? null : tMin;
         }
     }
 
