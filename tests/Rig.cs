@@ -134,6 +134,7 @@ public static class Rig
 
         public Level(bool spawnPlayer = true)
         {
+            Catalog("Level0", "MainMenu", "Title");
             particle = Host.Prefab(() => Go("Particle"));
             noise = Host.Prefab(() =>
             {

@@ -165,7 +165,6 @@ public class SettingsTests
         resolution.enabled = false;
 
         var modes = System.Array.CreateInstance(typeof(ConfigFullScreenMode).GetNestedType("CFullScreenMode", System.Reflection.BindingFlags.NonPublic), 2);
-        ConfigFullScreenMode mode = Item<ConfigFullScreenMode>("configResolution", resolution, "fullScreenModes", modes);
         foreach ((int i, FullScreenMode m) in new[] { (0, FullScreenMode.Windowed), (1, FullScreenMode.ExclusiveFullScreen) })
         {
             object entry = System.Activator.CreateInstance(modes.GetType().GetElementType());
@@ -174,6 +173,7 @@ public class SettingsTests
             Host.Set(entry, "key", "OnInactive_Run");
             modes.SetValue(entry, i);
         }
+        ConfigFullScreenMode mode = Item<ConfigFullScreenMode>("configResolution", resolution, "fullScreenModes", modes);
         mode.SetDescriptionKey(description);
         Nudge(1f);
         Assert.Equal(FullScreenMode.ExclusiveFullScreen, Screen.fullScreenMode);
