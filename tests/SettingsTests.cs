@@ -66,6 +66,9 @@ public class SettingsTests
         Assert.Equal(0.8f, camera.rect.width, 5);
         Assert.Equal(0.5f, camera.transform.localScale.x);
         Assert.False(pause.isPausable);
+        GameConfig.instance.isManiac.Value = true;
+        GameConfig.instance.InitExtraConfig();
+        Assert.False(GameConfig.instance.isManiac.Value);
     }
 
     [Fact]
