@@ -13,8 +13,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new(0, 0);
-        public static Vector2 one => new(1, 1);
-        public float magnitude => Mathf.Sqrt(x * x + y * y);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
@@ -55,7 +53,6 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 
         public static Vector3 zero => new(0, 0, 0);
         public static Vector3 one => new(1, 1, 1);
@@ -80,7 +77,6 @@ namespace UnityEngine
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
 
@@ -284,7 +280,6 @@ namespace UnityEngine
 
         public static Color white => new(1, 1, 1, 1);
         public static Color black => new(0, 0, 0, 1);
-        public static Color clear => new(0, 0, 0, 0);
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -423,9 +418,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new();
-
-        public static void InitState(int seed) => random = new System.Random(seed);
+        private static readonly System.Random random = new();
 
         /// <summary>The maximum is excluded.</summary>
         public static int Range(int minInclusive, int maxExclusive) =>

@@ -65,8 +65,6 @@ namespace UnityEngine
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj) => Engine.QueueDestroy(obj);
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
 
@@ -204,7 +202,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField] private Vector3 m_LocalPosition;
         [SerializeField] private Quaternion m_LocalRotation = Quaternion.identity;
@@ -238,7 +236,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Transform parent
         {
@@ -262,8 +259,6 @@ namespace UnityEngine
             local = Quaternion.Inverse(m_LocalRotation) * local;
             return new(local.x / m_LocalScale.x, local.y / m_LocalScale.y, local.z / m_LocalScale.z);
         }
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -351,8 +346,6 @@ namespace UnityEngine
             go.components[go.components.IndexOf(this)] = other;
             go.transformValue = other;
         }
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     public class RectTransform : Transform
@@ -378,8 +371,6 @@ namespace UnityEngine
                     Engine.Refresh(behaviour);
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -259,7 +258,6 @@ namespace UnityEngine
         private static readonly JsonSerializerSettings settings = new() { ContractResolver = new FieldResolver() };
 
         public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, settings);
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
     }
 }
