@@ -77,9 +77,6 @@ public class FlowTests
     private static Transform Root(string name) =>
         UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().FirstOrDefault(g => g.name == name)?.transform;
 
-    private static CriAtomExPlayer Menu() =>
-        (CriAtomExPlayer)typeof(SoundManager).GetField("player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(SoundManager.instance);
-
     [Fact]
     public void LevelStartsAfterItsFadeAndCountsContinuesOnlyAfterAGameOver()
     {
@@ -87,7 +84,7 @@ public class FlowTests
         var flow = new Flow();
         Assert.Equal("LEVEL A", Rig.Shown(Root("LevelText")));
         flow.Load();
-        Assert.Equal("StartLevel", Menu().cueName);
+        Assert.Equal("StartLevel", Rig.MenuSound().cueName);
         Assert.Equal(0f, flow.white.alpha);
         Assert.Equal("0", StatisticsCounter.instance.GetValue("TempContinueCount"));
         Host.Seconds(1f);
@@ -234,10 +231,10 @@ public class FlowTests
         Host.Press("Cancel");
         Host.Step();
         Assert.Equal((1f, false), (Time.timeScale, winds.enabled));
-        int sounds = Menu().startCount;
+        int sounds = Rig.MenuSound().startCount;
         Host.Press("Cancel");
         Host.Step();
-        Assert.Equal(sounds, Menu().startCount);
+        Assert.Equal(sounds, Rig.MenuSound().startCount);
 
         Host.Press("C-Button");
         Host.Step();

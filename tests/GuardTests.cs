@@ -229,7 +229,7 @@ public class GuardTests
         Assert.Equal((2000, CriAtomExPlayer.Status.Stop), (player.fadeOutTime, player.GetStatus()));
 
         SoundManager.instance.Play("System", "OK");
-        var menu = (CriAtomExPlayer)typeof(SoundManager).GetField("player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(SoundManager.instance);
+        CriAtomExPlayer menu = Rig.MenuSound();
         Assert.Equal(("System", "OK", CriAtomExPlayer.Status.Playing), (menu.acb.name, menu.cueName, menu.GetStatus()));
     }
 }

@@ -14,6 +14,9 @@ public class PlayTests
             "shakeCurve", AnimationCurve.Linear(0f, 1f, 1f, 0f), "shakePower", 1f, "shakeTime", 0.2f);
     }
 
+    private static int Health(Cauldron cauldron) =>
+        (int)typeof(Cauldron).GetField("health", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cauldron);
+
     private static int Noises() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().Count(g => g.name == "Noise(Clone)");
 
     [Fact]
@@ -49,14 +52,14 @@ public class PlayTests
         player.SendMessage("BeginAttack", 0);
         player.SendMessage("OnTriggerEnter", target);
         player.SendMessage("OnTriggerEnter", target);
-        Assert.Equal(4, (int)typeof(Cauldron).GetField("health", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cauldron));
+        Assert.Equal(4, Health(cauldron));
         Assert.Equal(0.1f, animator.GetFloat("AnimateSpeed"));
         Host.Seconds(0.12f);
         Assert.Equal(1f, animator.GetFloat("AnimateSpeed"));
         player.SendMessage("EndAttack", 0);
         player.SendMessage("BeginAttack", 0);
         player.SendMessage("OnTriggerEnter", target);
-        Assert.Equal(3, (int)typeof(Cauldron).GetField("health", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cauldron));
+        Assert.Equal(3, Health(cauldron));
         Assert.Equal("Player_Attack_Hit", Rig.Sound(player).cueName);
 
         var attack = new AttackParameterContainer { blowPower = 2f, blowupPower = 1f };

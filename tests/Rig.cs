@@ -185,6 +185,10 @@ public static class Rig
 
     public static CriAtomExPlayer Sound(Component component) => component.GetComponent<CriAtomSource>().player;
 
+    /// <summary>SoundManager's one player, which plays the menu sounds.</summary>
+    public static CriAtomExPlayer MenuSound() =>
+        (CriAtomExPlayer)typeof(SoundManager).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SoundManager.instance);
+
     public static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, $"{expected} != {actual}");
     public static void Near(Quaternion expected, Quaternion actual) => Assert.True(expected == actual, $"{expected} != {actual}");
 

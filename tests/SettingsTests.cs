@@ -32,7 +32,7 @@ public class SettingsTests
         Host.Step();
     }
 
-    private static int Sounds() => ((CriAtomExPlayer)typeof(SoundManager).GetField("player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(SoundManager.instance)).startCount;
+    private static int Sounds() => Rig.MenuSound().startCount;
 
     [Fact]
     public void SavedSettingsComeBackToScreenSoundAndListeners()

@@ -536,8 +536,6 @@ namespace UnityEngine
 
         public override SynchronizationContext CreateCopy() => this;
 
-        internal bool Pending => !queue.IsEmpty;
-
         internal void Run()
         {
             for (int count = queue.Count; count > 0 && queue.TryDequeue(out var item); count--)
