@@ -37,7 +37,7 @@ public class AreaManager : MonoBehaviour
     {
         if (_player == null)
         {
-            _player = Instantiate(player, startPosition.position, startPosition.rotation).GetComponent<Rigidbody>();
+            _player = Instantiate(player, startPosition.position, startPosition.rotation, transform).GetComponent<Rigidbody>();
         }
         currentAreaID = "0/0";
         retryPosition = startPosition;

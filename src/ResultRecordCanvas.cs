@@ -63,10 +63,10 @@ public class ResultRecordCanvas : MonoBehaviour
 
         // スペシャルスコア
         special.text = StatisticsCounter.instance.GetValue(levelNum + "Special");
-        // Each enabled option among spirit and mute counts as one penalty, so the count is 0, 1 or
-        // 2.
-        int pointer = GameConfig.instance.spirit.Value ? 1 : 0;
-        pointer += GameConfig.instance.mute.Value ? 1 : 0;
+        // Each of " SPIRIT " and " MUTE " in the record's special text counts as one penalty, as
+        // GameClearCanvas wrote them, so the count is 0, 1 or 2.
+        int pointer = special.text.Contains(" SPIRIT ") ? 1 : 0;
+        pointer += special.text.Contains(" MUTE ") ? 1 : 0;
         score = scoreThreshold.addTimePerPenalty * pointer;
         specialScoreText.text = Float2Time(score);
         baseScore += score;

@@ -183,14 +183,13 @@ public class StatisticsCounter
         
 
 
-        // Equal write times make both readers open statsA.
         if (File.Exists(inGamePath) && File.Exists(onQuitPath))
         {
             reader = new StreamReader(
                 File.GetLastWriteTime(inGamePath) < File.GetLastWriteTime(onQuitPath) ? 
                 onQuitPath : inGamePath);
             srub = new StreamReader(
-                File.GetLastWriteTime(inGamePath) > File.GetLastWriteTime(onQuitPath) ? 
+                File.GetLastWriteTime(inGamePath) >= File.GetLastWriteTime(onQuitPath) ? 
                 onQuitPath : inGamePath);
         }
         else

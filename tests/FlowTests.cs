@@ -65,11 +65,11 @@ public class FlowTests
             events.onGameStart += () => started++;
         }
 
-        /// <summary>Reloads the level as a retry does, until the game has started again.</summary>
-        public void Load()
+        /// <summary>Reloads the level as a retry does, or loads the named scene, until the game has started again.</summary>
+        public void Load(string scene = null)
         {
             int before = started;
-            Assert.True(Host.RunUntil(() => AddressableSceneManager.instance.DummyLoad()));
+            Assert.True(Host.RunUntil(() => scene == null ? AddressableSceneManager.instance.DummyLoad() : AddressableSceneManager.instance.ChangeScene(scene)));
             Assert.True(Host.RunUntil(() => started > before));
         }
     }
@@ -110,6 +110,17 @@ public class FlowTests
         return point.gameObject.AddComponent<CheckPoint>();
     }
 
+    /// <summary>The level's AreaManager, which spawns the player at its start place; call inside a build.</summary>
+    private static void Area(Flow flow, Camera camera, Collider range)
+    {
+        Transform start = Rig.Go("Start").transform;
+        start.position = new Vector3(1f, 0f, 1f);
+        GameObject manager = Rig.Go("AreaManager");
+        manager.tag = "AreaManager";
+        Rig.Add<AreaManager>(manager, "_gameEvent", flow.level.events, "_acidManager", flow.level.acid, "_camera", camera, "areaCollider", range,
+            "areaOffset", new Vector3(20f, 0f, 10f), "startPosition", start, "player", flow.level.playerPrefab, "moveCameraTime", 0.1f, "moveCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+    }
+
     [Fact]
     public void CheckpointsPanTheCameraSetTheAcidAndHoldTheRetryPlace()
     {
@@ -123,15 +134,10 @@ public class FlowTests
             camera = Rig.Go("Camera").AddComponent<Camera>();
             camera.transform.position = new Vector3(0f, 10f, 0f);
             range = Rig.Go("Range").AddComponent<BoxCollider>();
-            Transform start = Rig.Go("Start").transform;
-            start.position = new Vector3(1f, 0f, 1f);
-            GameObject manager = Rig.Go("AreaManager");
-            manager.tag = "AreaManager";
-            Rig.Add<AreaManager>(manager, "_gameEvent", flow.level.events, "_acidManager", flow.level.acid, "_camera", camera, "areaCollider", range,
-                "areaOffset", new Vector3(20f, 0f, 10f), "startPosition", start, "player", flow.level.playerPrefab, "moveCameraTime", 0.1f, "moveCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+            Area(flow, camera, range);
             points = new[] { Room("Area1/0", 30f, new Vector3(20f, 0f, 0f)), Room("Area2/1", 40f, new Vector3(40f, 0f, 10f)), Room("Area0/1", 50f, new Vector3(0f, 0f, 10f)) };
         });
-        Transform player = Root("Player(Clone)");
+        Transform player = Root("AreaManager").Find("Player(Clone)");
         Rig.Near(new Vector3(1f, 0f, 1f), player.position);
         Assert.False(range.enabled);
         flow.Load();
@@ -165,7 +171,8 @@ public class FlowTests
     public void PauseFreezesTheGameUntilClosedAndRestartReloadsTheLevel()
     {
         Rig.Start();
-        var flow = new Flow();
+        var flow = new Flow(false);
+        Host.Catalog("Level0", (Action)(() => Area(flow, Rig.Go("Camera").AddComponent<Camera>(), Rig.Go("Range").AddComponent<BoxCollider>())));
         GameEventAsset events = flow.level.events;
         GameObject canvas = Host.Prefab(() => Rig.Canvas<PauseCanvas>("PauseCanvas", "_gameEvent", events).gameObject);
         Pause pause = null;
@@ -174,7 +181,7 @@ public class FlowTests
             GameObject go = Rig.Go("Pause");
             pause = Rig.Add<Pause>(go, "_gameEvent", events, "pauseCanvas", canvas, "soundPlayer", go.AddComponent<CriAtomSource>());
         });
-        flow.Load();
+        flow.Load("Level0");
         Host.Press("Pause");
         Host.Step();
         Assert.True(Rig.Sound(pause).isPaused);
@@ -196,9 +203,17 @@ public class FlowTests
         Assert.NotNull(opened);
         Host.Seconds(0.2f);
         StatisticsCounter.instance.AddValue("TempKillCount", 3);
+        int before = flow.started;
         opened.GetComponent<PauseCanvas>().RestartScene("");
-        Assert.True(Host.RunUntil(() => Rig.ActiveScene == "Level0"));
+        Assert.True(Host.RunUntil(() => flow.started > before));
         Assert.Equal("3", StatisticsCounter.instance.GetValue("KillCount"));
+        // The restarted level's player is the only one, and it went away with the old level.
+        GameObject player = Assert.Single(Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
+            .SelectMany(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
+            .SelectMany(g => Enumerable.Range(0, g.transform.childCount).Select(c => g.transform.GetChild(c).gameObject).Append(g)), g => g.CompareTag("Player"));
+        Assert.Equal("Level0", player.scene.name);
+        events.onPlayerDowned();
+        Assert.Equal("1", StatisticsCounter.instance.GetValue("DownedCount"));
     }
 
     [Fact]

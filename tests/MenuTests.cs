@@ -201,9 +201,10 @@ public class MenuTests
     public void RecordScreenShowsTheLevelTotalAndComesBack()
     {
         Rig.Start();
-        GameConfig.instance.spirit.Value = true;
+        // Today's settings differ from the record's; the screen counts the record's penalties.
+        GameConfig.instance.spirit.Value = false;
         GameConfig.instance.mute.Value = false;
-        foreach ((string key, string value) in new[] { ("1ClearTime", "75.25"), ("1ContinueCount", "2"), ("1AlertCount", "1"), ("1Difficulty", "CASUAL"), ("1Special", " SPIRIT ") })
+        foreach ((string key, string value) in new[] { ("1ClearTime", "75.25"), ("1ContinueCount", "2"), ("1AlertCount", "1"), ("1Difficulty", "CASUAL"), ("1Special", " SPIRIT  MUTE ") })
             StatisticsCounter.instance.SetValue(key, value);
         var threshold = ScriptableObject.CreateInstance<ScoreThresholdAsset>();
         (threshold.addTimePerContinue, threshold.addTimePerDetected, threshold.addTimePerDifficulty, threshold.addTimePerPenalty) = (10f, 20f, 30f, 40f);
@@ -229,8 +230,8 @@ public class MenuTests
         Transform result = GameObjectNamed("Result(Clone)");
         Assert.Equal("LEVEL B", Rig.Shown(result.Find("Level")));
         Assert.Equal("00:00;20.000", Rig.Shown(result.Find("ContinueCount+")));
-        Assert.Equal("00:00;40.000", Rig.Shown(result.Find("Special+")));
-        Assert.Equal("TOTAL: 00:03;05.250", Rig.Shown(result.Find("Total")));
+        Assert.Equal("00:01;20.000", Rig.Shown(result.Find("Special+")));
+        Assert.Equal("TOTAL: 00:03;45.250", Rig.Shown(result.Find("Total")));
         Assert.Equal(0f, select.GetComponent<CanvasGroup>().alpha);
         Host.Press("Cancel");
         Assert.True(Host.RunUntil(() => select.GetComponent<CanvasGroup>().alpha == 1f));

@@ -1,3 +1,4 @@
+using System.IO;
 using Mine.Save;
 using Xunit;
 
@@ -6,7 +7,7 @@ public class StatisticsTests
     [Fact]
     public void CountedValuesComeBackFromTheSavedFile()
     {
-        Rig.Start();
+        string folder = Rig.Start();
         StatisticsCounter.instance.AddValue("KillCount", 3);
         StatisticsCounter.instance.AddValue("PlayTime", 12.5f);
         StatisticsCounter.instance.SetValue("0Difficulty", "MANIAC");
@@ -17,5 +18,14 @@ public class StatisticsTests
         Assert.Equal("3", StatisticsCounter.instance.GetValue("KillCount"));
         Assert.Equal("12.5", StatisticsCounter.instance.GetValue("PlayTime"));
         Assert.Equal("MANIAC", StatisticsCounter.instance.GetValue("0Difficulty"));
+
+        // A damaged statsA with the same write time as a good statsB falls back to statsB.
+        Rig.Wait(StatisticsCounter.instance.SaveOnQuit());
+        string statsA = Path.Combine(folder, "Save", "statsA.stt"), statsB = Path.Combine(folder, "Save", "statsB.stt");
+        File.WriteAllText(statsA, "damaged");
+        File.SetLastWriteTime(statsA, File.GetLastWriteTime(statsB));
+        Rig.FreshSingletons();
+        Assert.Equal(LoadStatus.Success, Rig.Wait(StatisticsCounter.instance.Load()));
+        Assert.Equal("3", StatisticsCounter.instance.GetValue("KillCount"));
     }
 }

@@ -68,9 +68,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            T clone = (T)Engine.Clone(original, null, true);
+            T clone = (T)Engine.Clone(original, parent, true);
             Transform t = clone is GameObject g ? g.transform : ((Component)(Object)clone).transform;
             t.position = position;
             t.rotation = rotation;
