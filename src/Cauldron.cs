@@ -73,8 +73,9 @@ public class Cauldron : Obstacle
 
     public override bool IsDamagable(int attackTempID)
     {
-        // Only a repeat of the most recent attack ID is rejected, so one swing damages only once.
-        if(lasthitAttackID == attackTempID)
+        // A broken cauldron and a repeat of the most recent attack ID are rejected, so one swing
+        // damages only once and the cauldron breaks only once.
+        if(health <= 0 || lasthitAttackID == attackTempID)
         {
             return false;
         }

@@ -48,9 +48,9 @@ public class ConfigResolution : ConfigList
     {
         fullScreenResolutions = new List<Resolution>();
 
-        // The loop stops at the first mode wider or taller than the last windowed entry, which
-        // only works if Screen.resolutions is in ascending order. For example, 1920x1080 passes
-        // the 16:9 check because 1080/1920 = 0.5625.
+        // The loop stops at the first mode wider than the last windowed entry, which only works if
+        // Screen.resolutions is in ascending order, and skips taller ones. For example, 1920x1080
+        // passes the 16:9 check because 1080/1920 = 0.5625.
         foreach (Resolution res in Screen.resolutions)
         {
             // The last windowed entry is treated as the largest size allowed.
@@ -61,7 +61,7 @@ public class ConfigResolution : ConfigList
 
             if (res.height > windowedResolutions[windowedResolutions.Count - 1].y)
             {
-                break;
+                continue;
             }
 
             if (Mathf.Approximately((float)res.height / res.width, 9.0f / 16.0f))

@@ -28,6 +28,7 @@ public class EndScene : MonoBehaviour
     private void OnDisable()
     {
         AddressableSceneManager.instance.onSceneLoaded -= MainLoop;
+        Addressables.Release(CG.sprite);
     }
 
     /// <summary>
@@ -36,7 +37,7 @@ public class EndScene : MonoBehaviour
     /// </summary>
     private async void MainLoop()
     {
-        // The loaded sprite is never released here.
+        // The loaded sprite is released when the scene goes away.
         CG.sprite = await Addressables.LoadAssetAsync<Sprite>(loadCG);
 
         SoundManager.instance.Play("Jingle", "Clear_AllLevel");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -72,7 +73,7 @@ public class GalleryMenuItem : MenuItemScript
                 // requirements compare the raw strings instead.
                 return CompareValue<int>(int.Parse(req.target), int.Parse(StatisticsCounter.instance.GetValue(req.statKey)), req.compare);
             case Type.Float:
-                return CompareValue<float>(float.Parse(req.target), float.Parse(StatisticsCounter.instance.GetValue(req.statKey)), req.compare);
+                return CompareValue<float>(float.Parse(req.target), float.Parse(StatisticsCounter.instance.GetValue(req.statKey), CultureInfo.InvariantCulture), req.compare);
             case Type.Bool:
                 return CompareValue<string>(req.target, StatisticsCounter.instance.GetValue(req.statKey), req.compare);
         }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -207,7 +208,7 @@ public class GameClearCanvas : MonoBehaviour
             return true;
         }
         // Lower total time wins; an equal time does not replace the record.
-        if(float.Parse(StatisticsCounter.instance.GetValue(string.Format("{0}TotalTime", levelNum))) > totalTime)
+        if(float.Parse(StatisticsCounter.instance.GetValue(string.Format("{0}TotalTime", levelNum)), CultureInfo.InvariantCulture) > totalTime)
         {
             return true;
         }

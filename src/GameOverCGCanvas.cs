@@ -18,6 +18,7 @@ public class GameOverCGCanvas : MonoBehaviour
     [SerializeField] private float fadeWaitOnGiveup;
     [SerializeField] private GameObject gameOverMenu;
     private GameObject _gameOverMenu;
+    private Sprite defeatCG;
     private Sprite giveupCG;
     private bool flgGiveUp;
 
@@ -66,8 +67,9 @@ public class GameOverCGCanvas : MonoBehaviour
         _gameEvent.onGameGiveUp -= CallOnGiveUp;
         AddressableSceneManager.instance.onSceneLoaded -= DisposeMe;
 
-        // Releases whichever sprite is shown at that moment, the defeat or the give-up one.
-        Addressables.Release(cg.sprite);
+        // Releases both loaded sprites, the defeat and the give-up one.
+        Addressables.Release(defeatCG);
+        Addressables.Release(giveupCG);
     }
 
     public async UniTask Display()
@@ -82,7 +84,7 @@ public class GameOverCGCanvas : MonoBehaviour
     {
         // For example, number "2" and pattern "A" give the key "Defeat_2A".
         string key = "Defeat_" + number + pattern;
-        cg.sprite = await Addressables.LoadAssetAsync<Sprite>(key);
+        cg.sprite = defeatCG = await Addressables.LoadAssetAsync<Sprite>(key);
         // The give-up picture always uses number 5 with the same pattern.
         giveupCG = await Addressables.LoadAssetAsync<Sprite>("Defeat_5" + pattern);
     }

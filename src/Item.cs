@@ -38,10 +38,10 @@ public class Item : MonoBehaviour, IDamagable
 
     public void AddDamage(Transform attacker, AttackParameterContainer attackParameter)
     {
-        // Smashing only hides the item and turns off breaking; it can still be collected
-        // afterwards.
+        // Smashing hides the item and turns off breaking and collecting.
         GetComponent<Renderer>().enabled = false;
         isBreakable = false;
+        isActive = false;
         Instantiate(destroyParticle, transform.parent);
         soundPlayer.Play(destroySEName);
     }

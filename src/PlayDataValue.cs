@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 
@@ -35,7 +36,7 @@ public class PlayDataValue : MonoBehaviour
                 value.text = int.Parse(StatisticsCounter.instance.GetValue(key)).ToString(format);
                 break;
             case statType.Time:
-                TimeSpan ts = TimeSpan.FromSeconds(float.Parse(StatisticsCounter.instance.GetValue(key)));
+                TimeSpan ts = TimeSpan.FromSeconds(float.Parse(StatisticsCounter.instance.GetValue(key), CultureInfo.InvariantCulture));
                 // A format starting with 'h' shows hours with days folded in; anything else drops
                 // hours, so 3725 seconds shows "02;05.000". An empty format throws here.
                 if (format[0] == 'h')

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using TMPro;
 
@@ -38,7 +39,7 @@ public class ResultRecordCanvas : MonoBehaviour
     public void SetResult(int levelNum, ScoreThresholdAsset scoreThreshold)
     {
         // タイムの表示
-        float baseScore = float.Parse(StatisticsCounter.instance.GetValue($"{levelNum}{items[0].statsKey}"));
+        float baseScore = float.Parse(StatisticsCounter.instance.GetValue($"{levelNum}{items[0].statsKey}"), CultureInfo.InvariantCulture);
         items[0].value.text = Float2Time(baseScore);
 
         // コンテニュー数の表示

@@ -1,6 +1,7 @@
 using Cysharp.Threading.Tasks;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -118,7 +119,7 @@ public class StatisticsCounter
     }
     public void SetValue<T>(string key, T value)
     {
-        stats[key] = value.ToString();
+        stats[key] = Convert.ToString(value, CultureInfo.InvariantCulture);
     }
     /// <summary>
     /// Saturates at Int32.MaxValue instead of wrapping; for example MaxValue - 1 plus 5 stores
@@ -137,12 +138,13 @@ public class StatisticsCounter
         }
     }
     /// <summary>
-    /// Clamped at 360000, so the sum of 359990 and 20 stores 360000.
+    /// Clamped at 360000, so the sum of 359990 and 20 stores 360000. Stored with a '.' decimal
+    /// point whatever the culture, as the ',' separated save format needs.
     /// </summary>
     public void AddValue(string key, float value)
     {
-        var temp = Single.Parse(stats[key]) + value;
-        stats[key] = temp > 360000f ? 360000f.ToString() : temp.ToString();
+        var temp = Single.Parse(stats[key], CultureInfo.InvariantCulture) + value;
+        stats[key] = temp > 360000f ? 360000f.ToString(CultureInfo.InvariantCulture) : temp.ToString(CultureInfo.InvariantCulture);
     }
     /// <summary>
     /// Moves the per-session counters into the totals and zeroes them; TempKillCount's total is
@@ -150,7 +152,7 @@ public class StatisticsCounter
     /// </summary>
     public void FlipTempStats()
     {
-        AddValue("PlayTime", Single.Parse(GetValue("TempPlayTime")));
+        AddValue("PlayTime", Single.Parse(GetValue("TempPlayTime"), CultureInfo.InvariantCulture));
         AddValue("AlertCount", Int32.Parse(GetValue("TempAlertCount")));
         AddValue("ContinueCount", Int32.Parse(GetValue("TempContinueCount")));
         AddValue("KillCount", Int32.Parse(GetValue("TempKillCount")));

@@ -135,6 +135,7 @@ public class PlayTests
         Assert.True(vase.IsDamagable(0));
         vase.AddDamage(level.player.transform, null);
         Assert.False(vase.IsDamagable(1));
+        vase.SendMessage("OnTriggerEnter", player);
         Host.Step();
         Assert.True(key == null && potion == null && vase != null);
         Assert.Equal("01", Rig.Shown(level.master.transform.Find("Key")));
@@ -268,6 +269,7 @@ public class PlayTests
         cauldron.AddDamage(attacker, hit);
         Assert.Equal((1, "Cauldron_Explosion"), (cleared, Rig.Sound(cauldron).cueName));
         Assert.Equal(4f, cauldron.GetComponent<ParticleSystem>().emission.rateOverTimeMultiplier);
+        Assert.False(cauldron.IsDamagable(7));
     }
 
     [Fact]

@@ -156,7 +156,8 @@ public class SettingsTests
     {
         Rig.Start();
         Screen.SetResolution(1280, 720, FullScreenMode.Windowed);
-        Screen.resolutions = new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+        Screen.resolutions = new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1600, height = 1200, refreshRate = 60 },
+            new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
         DescriptionText description = null;
         Host.Build(() => description = Rig.Description());
         ConfigVSync vSync = Item<ConfigVSync>("texts", new[] { "OFF", "ON" }, "keys", new[] { "MaxFrame_Limited", "MaxFrame_Unlimited" });

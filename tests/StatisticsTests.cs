@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Mine.Save;
 using Xunit;
@@ -8,6 +9,10 @@ public class StatisticsTests
     public void CountedValuesComeBackFromTheSavedFile()
     {
         string folder = Rig.Start();
+        // A culture with a decimal comma still stores a '.', which the ',' separated file keeps.
+        CultureInfo culture = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
         StatisticsCounter.instance.AddValue("KillCount", 3);
         StatisticsCounter.instance.AddValue("PlayTime", 12.5f);
         StatisticsCounter.instance.SetValue("0Difficulty", "MANIAC");
@@ -18,6 +23,7 @@ public class StatisticsTests
         Assert.Equal("3", StatisticsCounter.instance.GetValue("KillCount"));
         Assert.Equal("12.5", StatisticsCounter.instance.GetValue("PlayTime"));
         Assert.Equal("MANIAC", StatisticsCounter.instance.GetValue("0Difficulty"));
+        CultureInfo.CurrentCulture = culture;
 
         // A damaged statsA with the same write time as a good statsB falls back to statsB.
         Rig.Wait(StatisticsCounter.instance.SaveOnQuit());
