@@ -16,17 +16,17 @@ public class GameConfig
     /// <summary>
     /// Pair of register and unregister delegates for one setting, indexed by EDataName.
     /// </summary>
-    public struct iArray
+    public struct ListenerFunctions
     {
 
-        public iFunction Regist;
+        public ListenerFunction Regist;
 
-        public iFunction Unregist;
+        public ListenerFunction Unregist;
     }
 
 
 
-    public delegate void iFunction(GameObject obj);
+    public delegate void ListenerFunction(GameObject obj);
     private static GameConfig _instance;
     private readonly string path;
     public bool isChanged;
@@ -44,7 +44,7 @@ public class GameConfig
     /// Sized to the EDataName count, but only five names get delegates; calling RegistListener for
     /// any other name dereferences a null delegate.
     /// </summary>
-    private iArray[] register;
+    private ListenerFunctions[] register;
     /// <summary>
     /// Created lazily on first access, so the constructor's listener actions exist before any Load
     /// or Regist call.
@@ -80,7 +80,7 @@ public class GameConfig
         gaugeScale.action += (value, transform) => transform.localScale = new Vector2(value, value);
         language.action += (value, local) => local.LoadLocalizeData();
         pauseOnInactive.action += (value, pause) => pause.isPausable = value;
-        register = new iArray[Enum.GetValues(typeof(EDataName)).Length];
+        register = new ListenerFunctions[Enum.GetValues(typeof(EDataName)).Length];
         register[(int)EDataName.UIShake].Regist = UIShake.RegistListener;
         register[(int)EDataName.UIShake].Unregist = UIShake.UnregistListener;
         register[(int)EDataName.DisplayScale].Regist = displayScale.RegistListener;
@@ -140,11 +140,11 @@ public class GameConfig
 
                 // The writer must be disposed to flush into the memory stream before ToArray reads
                 // it.
-                using (var temp = new StreamWriter(mStream))
-                    await temp.WriteAsync(JsonUtility.ToJson(GameConfigData.FinalizeConfig()));
+                using (var writer = new StreamWriter(mStream))
+                    await writer.WriteAsync(JsonUtility.ToJson(GameConfigData.FinalizeConfig()));
 
-                using (var temp = new StreamWriter(path))
-                    await temp.WriteAsync(Mine.Encryption.Encryption.Encrypt(System.Text.Encoding.UTF8.GetString(mStream.ToArray())));
+                using (var writer = new StreamWriter(path))
+                    await writer.WriteAsync(Mine.Encryption.Encryption.Encrypt(System.Text.Encoding.UTF8.GetString(mStream.ToArray())));
             }
         }
         catch

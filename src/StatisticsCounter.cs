@@ -129,8 +129,7 @@ public class StatisticsCounter
     {
         try
         {
-            var temp = checked(Int32.Parse(stats[key]) + value);
-            stats[key] = temp.ToString();
+            stats[key] = checked(Int32.Parse(stats[key]) + value).ToString();
         }
         catch (OverflowException)
         {
@@ -143,8 +142,8 @@ public class StatisticsCounter
     /// </summary>
     public void AddValue(string key, float value)
     {
-        var temp = Single.Parse(stats[key], CultureInfo.InvariantCulture) + value;
-        stats[key] = temp > 360000f ? 360000f.ToString(CultureInfo.InvariantCulture) : temp.ToString(CultureInfo.InvariantCulture);
+        var sum = Single.Parse(stats[key], CultureInfo.InvariantCulture) + value;
+        stats[key] = sum > 360000f ? 360000f.ToString(CultureInfo.InvariantCulture) : sum.ToString(CultureInfo.InvariantCulture);
     }
     /// <summary>
     /// Moves the per-session counters into the totals and zeroes them; TempKillCount's total is
@@ -181,7 +180,7 @@ public class StatisticsCounter
         bool isSucceed = true;
 
         StreamReader reader;
-        StreamReader srub = null;
+        StreamReader subReader = null;
         
 
 
@@ -190,7 +189,7 @@ public class StatisticsCounter
             reader = new StreamReader(
                 File.GetLastWriteTime(inGamePath) < File.GetLastWriteTime(onQuitPath) ? 
                 onQuitPath : inGamePath);
-            srub = new StreamReader(
+            subReader = new StreamReader(
                 File.GetLastWriteTime(inGamePath) >= File.GetLastWriteTime(onQuitPath) ? 
                 onQuitPath : inGamePath);
         }
@@ -213,7 +212,7 @@ public class StatisticsCounter
             {
                 // With only one file present there is no fallback, so the status becomes a failure
                 // while partly parsed keys may remain.
-                if (srub != null) LoadFile(await srub.ReadToEndAsync());
+                if (subReader != null) LoadFile(await subReader.ReadToEndAsync());
                 else isSucceed = false;
             }
             catch (Exception e2)
@@ -227,7 +226,7 @@ public class StatisticsCounter
         finally
         {
             reader.Close();
-            srub?.Close();
+            subReader?.Close();
         }
         return isSucceed ? Mine.Save.LoadStatus.Success : Mine.Save.LoadStatus.FileReadFailed;
     }
@@ -244,10 +243,10 @@ public class StatisticsCounter
         var stringArray = decrypt.Split(',', StringSplitOptions.None);
         foreach (var str in stringArray)
         {
-            var At = str.Split(':', StringSplitOptions.None);
+            var pair = str.Split(':', StringSplitOptions.None);
             // Keys absent from the defaults are added; a pair without a colon throws and sends
             // Load to its fallback.
-            stats[At[0]] = At[1];
+            stats[pair[0]] = pair[1];
         }
 
         CompareVersion(versionData[1]);
@@ -270,17 +269,17 @@ public class StatisticsCounter
 
         using (MemoryStream mStream = new())
         {
-            using (var temp = new StreamWriter(mStream))
+            using (var writer = new StreamWriter(mStream))
             {
-                await temp.WriteAsync("Version:" + Application.version);
-                foreach (var temp2 in stats)
+                await writer.WriteAsync("Version:" + Application.version);
+                foreach (var stat in stats)
                 {
-                    await temp.WriteAsync("," + temp2.Key + ":" + temp2.Value);
+                    await writer.WriteAsync("," + stat.Key + ":" + stat.Value);
                 }
             }
 
-            using (var temp = new StreamWriter(path))
-                await temp.WriteAsync(Mine.Encryption.Encryption.Encrypt(Encoding.UTF8.GetString(mStream.ToArray())));
+            using (var writer = new StreamWriter(path))
+                await writer.WriteAsync(Mine.Encryption.Encryption.Encrypt(Encoding.UTF8.GetString(mStream.ToArray())));
         }
     }
     /// <summary>
