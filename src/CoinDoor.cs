@@ -59,10 +59,10 @@ public class CoinDoor : Door
 
     protected override bool CanOpen()
     {
-        PlayerStatus GM = GameObject.FindWithTag("GameMaster").GetComponent<PlayerStatus>();
+        PlayerStatus playerStatus = GameObject.FindWithTag("GameMaster").GetComponent<PlayerStatus>();
 
         // UseCoin is called only after the key passes, and its result is whether the door opens.
-        return GM.UseCoin(needCoin);
+        return playerStatus.UseCoin(needCoin);
     }
 
     protected override void Open()

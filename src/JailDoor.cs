@@ -4,9 +4,9 @@ public class JailDoor : Door
 {
     protected override bool CanOpen()
     {
-        PlayerStatus GM = GameObject.FindWithTag("GameMaster").GetComponent<PlayerStatus>();
+        PlayerStatus playerStatus = GameObject.FindWithTag("GameMaster").GetComponent<PlayerStatus>();
 
         // UseKey both checks for a key and spends it.
-        return GM.UseKey();
+        return playerStatus.UseKey();
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class PauseCanvas : BaseCanvas
 {
     [SerializeField] private GameEventAsset _gameEvent;
-    private bool flag = false;
+    private bool isSceneUnloading = false;
 
     protected override void Awake()
     {
@@ -38,7 +38,7 @@ public class PauseCanvas : BaseCanvas
     /// Once the scene is unloading, closing the menu must not restart time or raise the resume
     /// event on the old scene.
     /// </summary>
-    private void OnSceneUnload() => flag = true;
+    private void OnSceneUnload() => isSceneUnloading = true;
 
     private void Pause()
     {
@@ -52,7 +52,7 @@ public class PauseCanvas : BaseCanvas
     {
         // Game audio is always unpaused, even when the time and event resume is skipped.
         CriAtomExCategory.Pause("InGame", false);
-        if (flag) return;
+        if (isSceneUnloading) return;
         Time.timeScale = 1f;
         _gameEvent.onPauseResume?.Invoke();
     }
@@ -64,8 +64,8 @@ public class PauseCanvas : BaseCanvas
 
     public void RestartScene(string sceneName)
     {
-        var gamemaster = GameObject.FindWithTag("GameMaster").GetComponent<GameMaster>();
-        ChangeScene(gamemaster.GetSceneNameOnRestart());
+        var gameMaster = GameObject.FindWithTag("GameMaster").GetComponent<GameMaster>();
+        ChangeScene(gameMaster.GetSceneNameOnRestart());
     }
 
     protected override IEnumerator WaitCancelButton()

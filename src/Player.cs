@@ -23,7 +23,7 @@ public class Player : MonoBehaviour, IOpenable, IGettable
 
     private bool isSpearHitBoxEnabled = false;
     private int currentAttackID = -1;
-    private AttackParameterHolder attackParameterList;
+    private AttackParameterHolder attackParameterHolder;
 
     [SerializeField]
     private TrailRenderer spearTrail;
@@ -32,7 +32,7 @@ public class Player : MonoBehaviour, IOpenable, IGettable
     {
         _transform = this.transform;
         _animator = GetComponent<Animator>();
-        attackParameterList = GetComponent<AttackParameterHolder>();
+        attackParameterHolder = GetComponent<AttackParameterHolder>();
         isActive = false;
     }
 
@@ -192,7 +192,7 @@ public class Player : MonoBehaviour, IOpenable, IGettable
         }
 
         isSpearHitBoxEnabled = true;
-        attackParameterList.GetAttackParameter(attackID).GenerateTempID();
+        attackParameterHolder.GetAttackParameter(attackID).GenerateTempID();
         currentAttackID = attackID;
 
         spearTrail.emitting = true;
@@ -226,7 +226,7 @@ public class Player : MonoBehaviour, IOpenable, IGettable
             return;
         }
 
-        AttackParameterContainer attackParameter = attackParameterList.GetAttackParameter(currentAttackID);
+        AttackParameterContainer attackParameter = attackParameterHolder.GetAttackParameter(currentAttackID);
 
         if (!hit.IsDamagable(attackParameter.tempID()))
         {
