@@ -36,7 +36,7 @@ public class ConfigGameMode : ConfigList
 
         // Needs SetDescriptionKey to have run first, otherwise _description is null.
         _description.SetKey(keys[current]);
-        GameConfig.instance.isManiac.Value = current == 1 ? true : false;
+        GameConfig.instance.isManiac.Value = current == 1;
         SetText();
     }
 }

@@ -35,13 +35,13 @@ public class GalleryMenuItem : MenuItemScript
         {
             // With isAnd, the check stops at the first failed requirement. Without it, it stops at
             // the first passed one. An empty list always counts as unlocked.
-            isSatisfy = isAnd ? true : false;
+            isSatisfy = isAnd;
             for (int i = 0; i < requires.Length; i++)
             {
                 bool satisfy = CheckRequire(requires[i]);
-                if (satisfy == (isAnd ? false : true))
+                if (satisfy == !isAnd)
                 {
-                    isSatisfy = (isAnd ? false : true);
+                    isSatisfy = !isAnd;
                     break;
                 }
             }

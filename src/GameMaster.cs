@@ -210,8 +210,7 @@ public class GameMaster : MonoBehaviour
 
         SoundManager.instance.Play("Jingle", "Clear_Level");
 
-        GameObject cv = Instantiate(gameClearCanvas);
-        GameClearCanvas gameClear = cv.GetComponent<GameClearCanvas>();
+        GameClearCanvas gameClear = Instantiate(gameClearCanvas).GetComponent<GameClearCanvas>();
         gameClear.DisplayResult(levelNum, scoreThreshold);
 
     }

@@ -86,8 +86,7 @@ public class GoblinDemo : MonoBehaviour {
         } else {
             // Random.Range with ints excludes the upper bound, so this picks attack 0, 1 or 2; the
             // unarmed slot 0 always uses attack 3.
-            int RandomAtk = Random.Range(0, 3);
-            anim.SetFloat("atk", (float)RandomAtk);
+            anim.SetFloat("atk", Random.Range(0, 3));
         }
         anim.Play("attack");
     }
@@ -147,7 +146,7 @@ public class GoblinDemo : MonoBehaviour {
         Helmet[Rhead].SetActive(true);
 
         CurWeapon = Rweap;
-        anim.SetFloat("CurWeapon", (float)CurWeapon);
+        anim.SetFloat("CurWeapon", CurWeapon);
         // Roughly 29 of 50 draws (21 to 49) show the shield, and never with weapon 0.
         if (CurWeapon != 0 && Random.Range(0, 50) > 20)
             Shield.SetActive(true);
