@@ -37,7 +37,7 @@ public class Cauldron : Obstacle
     /// <summary>
     /// Starting at int.MaxValue lets the first attack ID count as new.
     /// </summary>
-    private int lasthitAttackID = int.MaxValue;
+    private int lastHitAttackID = int.MaxValue;
 
     public override void AddDamage(Transform attacker, AttackParameterContainer attackParameter)
     {
@@ -75,11 +75,11 @@ public class Cauldron : Obstacle
     {
         // A broken cauldron and a repeat of the most recent attack ID are rejected, so one swing
         // damages only once and the cauldron breaks only once.
-        if(health <= 0 || lasthitAttackID == attackTempID)
+        if(health <= 0 || lastHitAttackID == attackTempID)
         {
             return false;
         }
-        lasthitAttackID = attackTempID;
+        lastHitAttackID = attackTempID;
         return true;
     }
 

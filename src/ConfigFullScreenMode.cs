@@ -68,13 +68,13 @@ public class ConfigFullScreenMode : ConfigList
 
     protected override void SwitchList(int dir)
     {
-        bool isBefore = false;
+        bool wasExclusiveFullScreen = false;
 
         // Remembers whether the mode being left was exclusive full screen, so the windowed
         // resolution list is rebuilt only on that transition.
         if (fullScreenModes[current].fullScreenMode == FullScreenMode.ExclusiveFullScreen)
         {
-            isBefore = true;
+            wasExclusiveFullScreen = true;
         }
 
         base.SwitchList(dir);
@@ -101,7 +101,7 @@ public class ConfigFullScreenMode : ConfigList
         {
             configResolution.InitFullScreenResolution(fullScreenModes[current].fullScreenMode);
         }
-        else if (isBefore)
+        else if (wasExclusiveFullScreen)
         {
             configResolution.InitWindowedResolution(fullScreenModes[current].fullScreenMode);
         }

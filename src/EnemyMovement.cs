@@ -17,7 +17,7 @@ public class EnemyMovement : MonoBehaviour, IDetectable
     [SerializeField] private GameEventAsset _gameEvent;
     [SerializeField] private CriAtomSource soundPlayer;
     private AcidManager _acidManager;
-    private MainGameBGM _maingameBGM;
+    private MainGameBGM _mainGameBGM;
     /// <summary>
     /// Looks up the manager lazily on first use and caches it.
     /// </summary>
@@ -32,11 +32,11 @@ public class EnemyMovement : MonoBehaviour, IDetectable
 
     public void AddAlertNum(int value)
     {
-        if (_maingameBGM == null)
+        if (_mainGameBGM == null)
         {
-            _maingameBGM = GameObject.FindWithTag("GameMaster").GetComponent<MainGameBGM>();
+            _mainGameBGM = GameObject.FindWithTag("GameMaster").GetComponent<MainGameBGM>();
         }
-        _maingameBGM.alertNum += value;
+        _mainGameBGM.alertNum += value;
     }
 
     /// <summary>

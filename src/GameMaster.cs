@@ -55,7 +55,7 @@ public class GameMaster : MonoBehaviour
     /// Play time is added only after a scene load has set timeStartPlay. A restart then flips the
     /// temp stats.
     /// </summary>
-    void OnSceneUnLoaded()
+    void OnSceneUnloaded()
     {
         if (timeStartPlay > 0)
         {
@@ -116,7 +116,7 @@ public class GameMaster : MonoBehaviour
     void OnEnable()
     {
         AddressableSceneManager.instance.onSceneLoaded += OnSceneLoaded;
-        AddressableSceneManager.instance.onSceneUnloaded += OnSceneUnLoaded;
+        AddressableSceneManager.instance.onSceneUnloaded += OnSceneUnloaded;
         _gameEvent.onPlayerDetected += OnPlayerDetected;
         _gameEvent.onPlayerDowned += OnPlayerDowned;
         _gameEvent.onGameClear += OnGameClear;
@@ -124,7 +124,7 @@ public class GameMaster : MonoBehaviour
     void OnDisable()
     {
         AddressableSceneManager.instance.onSceneLoaded -= OnSceneLoaded;
-        AddressableSceneManager.instance.onSceneUnloaded -= OnSceneUnLoaded;
+        AddressableSceneManager.instance.onSceneUnloaded -= OnSceneUnloaded;
         _gameEvent.onPlayerDetected -= OnPlayerDetected;
         _gameEvent.onPlayerDowned -= OnPlayerDowned;
         _gameEvent.onGameClear -= OnGameClear;

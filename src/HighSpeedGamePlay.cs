@@ -39,7 +39,7 @@ public class HighSpeedGamePlay : MonoBehaviour
     /// </summary>
     void DisableGameSpeed()
     {
-        ExceptInput();
+        RefuseInput();
 
         index = 0;
         Time.timeScale = gameSpeedRatio[index];
@@ -50,7 +50,7 @@ public class HighSpeedGamePlay : MonoBehaviour
     {
         isActive = true;
     }
-    void ExceptInput()
+    void RefuseInput()
     {
         isActive = false;
     }
@@ -59,8 +59,8 @@ public class HighSpeedGamePlay : MonoBehaviour
     {
         AddressableSceneManager.instance.onSceneLoaded += Init;
         _gameEvent.onGameStart += AcceptInput;
-        _gameEvent.onGameClear += ExceptInput;
-        _gameEvent.onPause += ExceptInput;
+        _gameEvent.onGameClear += RefuseInput;
+        _gameEvent.onPause += RefuseInput;
         _gameEvent.onPauseResume += EnableGameSpeed;
         _gameEvent.onPlayerDetected += DisableGameSpeed;
         _gameEvent.onPlayerDowned += DisableGameSpeed;
@@ -69,8 +69,8 @@ public class HighSpeedGamePlay : MonoBehaviour
     {
         AddressableSceneManager.instance.onSceneLoaded -= Init;
         _gameEvent.onGameStart -= AcceptInput;
-        _gameEvent.onGameClear -= ExceptInput;
-        _gameEvent.onPause -= ExceptInput;
+        _gameEvent.onGameClear -= RefuseInput;
+        _gameEvent.onPause -= RefuseInput;
         _gameEvent.onPauseResume -= EnableGameSpeed;
         _gameEvent.onPlayerDetected -= DisableGameSpeed;
         _gameEvent.onPlayerDowned -= DisableGameSpeed;

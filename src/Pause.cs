@@ -15,13 +15,13 @@ public class Pause : MonoBehaviour
 
     private bool isApplicationFocused = true;
 
-    private void StartMethod()
+    private void StartWaitPause()
     {
         StartCoroutine(WaitPause());
         // Resuming also unpauses the BGM that was paused when the canvas opened.
         soundPlayer.Pause(false);
     }
-    private void StopMethod()
+    private void StopWaitPause()
     {
         // Stops the WaitPause loop so the Pause button does nothing after the game ends or while
         // already paused.
@@ -35,21 +35,21 @@ public class Pause : MonoBehaviour
 
     private void OnEnable()
     {
-        _gameEvent.onGameStart += StartMethod;
-        _gameEvent.onPlayerDetected += StopMethod;
-        _gameEvent.onPlayerDowned += StopMethod;
-        _gameEvent.onGameClear += StopMethod;
-        _gameEvent.onPause += StopMethod;
-        _gameEvent.onPauseResume += StartMethod;
+        _gameEvent.onGameStart += StartWaitPause;
+        _gameEvent.onPlayerDetected += StopWaitPause;
+        _gameEvent.onPlayerDowned += StopWaitPause;
+        _gameEvent.onGameClear += StopWaitPause;
+        _gameEvent.onPause += StopWaitPause;
+        _gameEvent.onPauseResume += StartWaitPause;
     }
 
     private void OnDisable()
     {
-        _gameEvent.onGameStart -= StartMethod;
-        _gameEvent.onPlayerDetected -= StopMethod;
-        _gameEvent.onPlayerDowned -= StopMethod;
-        _gameEvent.onGameClear -= StopMethod;
-        _gameEvent.onPause -= StopMethod; _gameEvent.onPauseResume -= StartMethod;
+        _gameEvent.onGameStart -= StartWaitPause;
+        _gameEvent.onPlayerDetected -= StopWaitPause;
+        _gameEvent.onPlayerDowned -= StopWaitPause;
+        _gameEvent.onGameClear -= StopWaitPause;
+        _gameEvent.onPause -= StopWaitPause; _gameEvent.onPauseResume -= StartWaitPause;
     }
 
     private IEnumerator WaitPause()
@@ -62,7 +62,7 @@ public class Pause : MonoBehaviour
         }
         soundPlayer.Pause(true);
         Instantiate(pauseCanvas);// ゲームを再開するかリスタートするかを選択するポーズ用のCanvasを生成する
-        // The coroutine ends here; StartMethod must run again to watch for the next pause.
+        // The coroutine ends here; StartWaitPause must run again to watch for the next pause.
         yield return null;
     }
 

@@ -20,19 +20,19 @@ public class PressToStartText : MonoBehaviour
         color = text.color;
     }
 
-    private void StartBlinik()
+    private void StartBlink()
     {
         // Blinking starts only once the scene has finished loading.
-        StartCoroutine(Blink((blinkTimeScale[0])));
+        StartCoroutine(Blink(blinkTimeScale[0]));
     }
 
     private void OnEnable()
     {
-        AddressableSceneManager.instance.onSceneLoaded += StartBlinik;
+        AddressableSceneManager.instance.onSceneLoaded += StartBlink;
     }
     private void OnDisable()
     {
-        AddressableSceneManager.instance.onSceneLoaded -= StartBlinik;
+        AddressableSceneManager.instance.onSceneLoaded -= StartBlink;
     }
 
     private IEnumerator Blink(float timeScale)
@@ -61,7 +61,7 @@ public class PressToStartText : MonoBehaviour
             // again.
             if (!AddressableSceneManager.instance.ChangeScene("MainMenu")) return;
             StopAllCoroutines();
-            StartCoroutine(Blink((blinkTimeScale[1])));
+            StartCoroutine(Blink(blinkTimeScale[1]));
             SoundManager.instance.Play("System", "Enter_Title");
         }
     }

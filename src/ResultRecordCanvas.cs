@@ -66,9 +66,9 @@ public class ResultRecordCanvas : MonoBehaviour
         special.text = StatisticsCounter.instance.GetValue(levelNum + "Special");
         // Each of " SPIRIT " and " MUTE " in the record's special text counts as one penalty, as
         // GameClearCanvas wrote them, so the count is 0, 1 or 2.
-        int pointer = special.text.Contains(" SPIRIT ") ? 1 : 0;
-        pointer += special.text.Contains(" MUTE ") ? 1 : 0;
-        score = scoreThreshold.addTimePerPenalty * pointer;
+        int count = special.text.Contains(" SPIRIT ") ? 1 : 0;
+        count += special.text.Contains(" MUTE ") ? 1 : 0;
+        score = scoreThreshold.addTimePerPenalty * count;
         specialScoreText.text = Float2Time(score);
         baseScore += score;
 
