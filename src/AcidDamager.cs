@@ -12,7 +12,7 @@ public class AcidDamager : MonoBehaviour
     [SerializeField]
     private UIBarScript lifeBar;
     [SerializeField]
-    private float life; float lifeLeft;
+    private float life; float damageTaken;
     [SerializeField]
     private float coefLifeOnCasual;
     [SerializeField]
@@ -27,7 +27,7 @@ public class AcidDamager : MonoBehaviour
 
     void OnSceneLoaded()
     {
-        lifeLeft = 0;
+        damageTaken = 0;
         lifeBar.UpdateValue(0);
         isActive = false;
     }
@@ -66,15 +66,15 @@ public class AcidDamager : MonoBehaviour
 
         // Damage rate is density × coefDamage per second. For example, density 0.5 with coef 2
         // adds 1 per second.
-        lifeLeft += acidManager.targetAcidDensity * coefDamage * Time.deltaTime; 
+        damageTaken += acidManager.targetAcidDensity * coefDamage * Time.deltaTime; 
 
         // onPlayerDowned is fired here, and this component then deactivates itself through
         // OnGameEnd, so it fires once.
-        if (lifeLeft > life)
+        if (damageTaken > life)
         {
             gameEvent.onPlayerDowned?.Invoke();
         }
-        lifeBar.UpdateValue(lifeLeft / life);
+        lifeBar.UpdateValue(damageTaken / life);
     }
 
 }

@@ -32,7 +32,7 @@ public class FastWinds : MonoBehaviour
 
     private void OnDisable()
     {
-        for(int i = 0;i < 3;i++)
+        for(int i = 0;i < winds.Length;i++)
         {
             winds[i].enabled = false;
         }
@@ -46,7 +46,7 @@ public class FastWinds : MonoBehaviour
             // Step 3 is the blank phase; the modulo 4 then wraps back to index 0.
             if(index == 3)
             {
-                for(int i = 0;i < 3;i++)
+                for(int i = 0;i < winds.Length;i++)
                 {
                     winds[i].enabled = false;
                 }
