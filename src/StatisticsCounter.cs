@@ -180,7 +180,7 @@ public class StatisticsCounter
         bool isSucceed = true;
 
         StreamReader reader;
-        StreamReader subReader = null;
+        StreamReader backupReader = null;
         
 
 
@@ -189,7 +189,7 @@ public class StatisticsCounter
             reader = new StreamReader(
                 File.GetLastWriteTime(inGamePath) < File.GetLastWriteTime(onQuitPath) ? 
                 onQuitPath : inGamePath);
-            subReader = new StreamReader(
+            backupReader = new StreamReader(
                 File.GetLastWriteTime(inGamePath) >= File.GetLastWriteTime(onQuitPath) ? 
                 onQuitPath : inGamePath);
         }
@@ -212,7 +212,7 @@ public class StatisticsCounter
             {
                 // With only one file present there is no fallback, so the status becomes a failure
                 // while partly parsed keys may remain.
-                if (subReader != null) LoadFile(await subReader.ReadToEndAsync());
+                if (backupReader != null) LoadFile(await backupReader.ReadToEndAsync());
                 else isSucceed = false;
             }
             catch (Exception e2)
@@ -226,7 +226,7 @@ public class StatisticsCounter
         finally
         {
             reader.Close();
-            subReader?.Close();
+            backupReader?.Close();
         }
         return isSucceed ? Mine.Save.LoadStatus.Success : Mine.Save.LoadStatus.FileReadFailed;
     }
